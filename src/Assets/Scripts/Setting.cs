@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class Setting : MonoBehaviour
+{
+    public void SetLanguage()
+    {
+        MultiLanguage.language = !MultiLanguage.language;
+        int choice = PlayerPrefs.GetInt("cn", MultiLanguage.language ? 1 : 0);
+        PlayerPrefs.Save();
+        foreach (MultiLanguage each in transform.parent.GetComponentsInChildren<MultiLanguage>()) each.Start();
+    }
+    public void Quit()
+    {
+        Destroy(gameObject);
+    }
+}
