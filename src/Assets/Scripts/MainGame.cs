@@ -32,7 +32,7 @@ public class MainGame : MonoBehaviour
 
     void Awake()
     {
-        MultiLanguage.language = PlayerPrefs.GetInt("ch", 1) == 1;
+        MultiLanguage.language = PlayerPrefs.GetInt("cn", 1) == 1;
         for(int i = 0; i < 5; i++)
         {
             levels[i] = Resources.Load<TextAsset>(chapters[i]).text.Split('\n');

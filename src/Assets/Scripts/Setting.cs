@@ -5,7 +5,7 @@ public class Setting : MonoBehaviour
     public void SetLanguage()
     {
         MultiLanguage.language = !MultiLanguage.language;
-        int choice = PlayerPrefs.GetInt("cn", MultiLanguage.language ? 1 : 0);
+        PlayerPrefs.SetInt("cn", MultiLanguage.language ? 1 : 0);
         PlayerPrefs.Save();
         foreach (MultiLanguage each in transform.parent.GetComponentsInChildren<MultiLanguage>()) each.Start();
     }

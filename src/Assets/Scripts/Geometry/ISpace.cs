@@ -38,7 +38,7 @@ public class ISpace : MonoBehaviour
     {
         return space.GetXX8YY();
     }
-    public (Vector3, Vector3) GetPosNorm(float[] xy)
+    public (Vector3 v, Vector3 n) GetPosNorm(float[] xy)
     {
         return space.GetPosNorm(xy);
     }
