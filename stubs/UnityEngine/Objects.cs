@@ -165,6 +165,8 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         internal readonly List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
+        public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform parent, bool worldPositionStays = true)
         {
