@@ -64,10 +64,14 @@ public class Jobs
         Assert.Contains("playButton \"Play\" | settingsButton \"Settings\" | quitButton \"Quit\" | languageButton \"Language English\" | closeButton \"Back\"", english);
         Assert.DoesNotContain("languageButton", host.Do("Setting.Quit"));
         host = Restart();
+        Assert.Contains("playButton \"Play\"", host.Screen());
+        Assert.Contains("Moves 0", host.Do("MainGame.Temp 1"));
+        host = Restart();
+        host.Do("Menu.Setting");
+        host.Do("Setting.SetLanguage");
         host.Do("Menu.Play");
         host.Do("Menu.Right");
-        Assert.Contains("playButton \"Play\"", Restart().Screen());
-        Assert.Contains("Moves 0", Restart().Do("MainGame.Temp 1"));
+        Assert.Contains("playButton \"开始\"", Restart().Screen());
     }
 
     [Fact]
@@ -146,6 +150,8 @@ public class Jobs
         host.Do("drag ball 0 0 1");
         Assert.Contains("balls 1@(1,0) 2@(3,3)", host.Do("MainGame.Undo"));
         Assert.Contains("步数 1", host.Screen());
+        host.Do("drag ball 1 0 -1");
+        Assert.Contains("balls 1@(1,0) 2@(0,0)", host.Do("drag ball 1 -1 0"));
         host.Do("drag background 30");
         string screen = host.Do("MainGame.Restart");
         Assert.Contains("camera at (0.00, 0.00, -10.00) facing 0 degrees", screen);
