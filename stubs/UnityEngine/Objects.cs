@@ -134,8 +134,7 @@ namespace UnityEngine
             ? components.OfType<T>().Concat(transform.children.SelectMany(c => c.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray()
             : new T[0];
         // Calls the method on every behaviour of the object, as Unity's SendMessage.
-        public void SendMessage(string methodName) { foreach (MonoBehaviour b in GetComponents<MonoBehaviour>()) Engine.Call(b, methodName); }
-        T[] GetComponents<T>() => components.OfType<T>().ToArray();
+        public void SendMessage(string methodName) { foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToList()) Engine.Call(b, methodName); }
     }
 
     public class Component : Object
