@@ -38,11 +38,11 @@ namespace UnityEngine
         }
 
         // As Unity, an exception in a script is written out and the frame goes on.
-        internal static void Call(object o, string method, params object[] args)
+        internal static void Call(object o, string method)
         {
             try
             {
-                o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(o, args);
+                o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(o, null);
             }
             catch (TargetInvocationException e)
             {
