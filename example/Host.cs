@@ -14,12 +14,12 @@ public class Host
 {
     public const string Usage = "Type.Method [n] | drag ball I X Y | drag background X | swipe X | escape";
     public bool quit;
-    readonly GameObject menuPanel, background;
     readonly GameObject[] pages = new GameObject[7];
     readonly MenuItem[] items = new MenuItem[5];
-    readonly Transform canvas, longPanel;
-    readonly MainGame game;
-    readonly ISpace space;
+    GameObject menuPanel, background;
+    Transform canvas, longPanel;
+    MainGame game;
+    ISpace space;
 
     public Host()
     {
@@ -28,20 +28,20 @@ public class Host
         {
             GameObject camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             camera.transform.localPosition = new Vector3(0, 0, -10);
-            MainGame game = camera.AddComponent<MainGame>();
+            game = camera.AddComponent<MainGame>();
             game.TheBalls = Enumerable.Range(1, 15).Select(i => new GameObject("ball " + i)).ToArray();
             game.TheVortices = Enumerable.Range(1, 7).Select(i => new GameObject("vortex " + i)).ToArray();
             game.TheBall2Ds = Enumerable.Range(0, 16).Select(i => new Sprite { name = i == 0 ? "none" : "ball " + i }).ToArray();
             game.wall = new GameObject("wall");
-            ISpace space = game.space = new GameObject("Space", typeof(MeshFilter), typeof(ISpace)).GetComponent<ISpace>();
+            space = game.space = new GameObject("Space", typeof(MeshFilter), typeof(ISpace)).GetComponent<ISpace>();
             space.TheLine = new GameObject("line", typeof(MeshFilter));
             space.gameObject.SetActive(false);
-            GameObject background = new GameObject("Background", typeof(Background));
-            GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
-            game.canvas = canvas.GetComponent<Canvas>();
+            background = new GameObject("Background", typeof(Background));
+            game.canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
+            canvas = game.canvas.transform;
 
-            Menu menu = (game.menuPanel = Make("menuPanel", canvas, typeof(Menu))).GetComponent<Menu>();
-            menu.longPanel = (RectTransform)Make("longPanel", game.menuPanel).transform;
+            Menu menu = (menuPanel = game.menuPanel = Make("menuPanel", canvas.gameObject, typeof(Menu))).GetComponent<Menu>();
+            longPanel = menu.longPanel = (RectTransform)Make("longPanel", menuPanel).transform;
             menu.longPanel.localPosition = new Vector3(3240, 0);
             for (int i = 0; i < 7; i++) (pages[i] = Make("page " + i, menu.longPanel.gameObject)).transform.localPosition = new Vector3(i * 1080 - 3240, 0);
             Label(Make("playButton", pages[0]), "开始", "Play");
@@ -66,7 +66,7 @@ public class Host
             Label(Make("languageButton", menu.settings), "语言 中文", "Language English");
             Label(Make("closeButton", menu.settings), "返回", "Back");
 
-            game.gamePanel = Make("gamePanel", canvas);
+            game.gamePanel = Make("gamePanel", canvas.gameObject);
             game.moveText = Label(Make("moveText", game.gamePanel), "步数 {0}", "Moves {0}");
             game.scheduleText = Label(Make("scheduleText", game.gamePanel), "进度", "Progress");
             foreach (string name in new[] { "undoButton", "restartButton", "quitLevelButton" }) Make(name, game.gamePanel);
@@ -83,14 +83,8 @@ public class Host
             Teach teach = (game.teach = new GameObject("teach", typeof(RectTransform), typeof(Teach))).GetComponent<Teach>();
             (teach.teachA = Label(Make("teachA", game.teach), "向上拖动这个球", "Drag this ball up").gameObject).SetActive(false);
             (teach.teachB = Label(Make("teachB", game.teach), "向下拖动那个球", "Drag that ball down").gameObject).SetActive(false);
-            return new[] { camera, space.gameObject, background, canvas };
+            return new[] { camera, space.gameObject, background, canvas.gameObject };
         });
-        game = Camera.main.GetComponent<MainGame>();
-        space = game.space;
-        menuPanel = game.menuPanel;
-        longPanel = menuPanel.GetComponent<Menu>().longPanel;
-        canvas = game.canvas.transform;
-        background = Object.FindObjectsOfType<Background>()[0].gameObject;
         Run();
     }
 
