@@ -99,6 +99,10 @@ public class Jobs
         host.Do("MainGame.QuitLevel");
         host.Do("MainGame.Temp 4");
         Assert.Contains("balls 1@(1,3) 1@(1,2)", host.Do("drag ball 0 0 1"));
+        host.Do("MainGame.QuitLevel");
+        // a wall on the first cell
+        Camera.main.GetComponent<MainGame>().Load("#a44 10203 w00 *1");
+        Assert.Contains("balls 1@(0,1)", host.Do("drag ball 0 0 -1"));
     }
 
     [Fact]
@@ -122,6 +126,10 @@ public class Jobs
         host.Do("MainGame.Temp 0");
         foreach (string drag in new[] { "drag ball 0 0 1", "drag ball 0 0 -1", "drag ball 0 0 1" }) Assert.DoesNotContain("star_3", host.Do(drag));
         Assert.Contains("star_3 white | moves \"步数 4\" | best \"最佳 2\"", host.Do("drag ball 1 0 -1"));
+        host.Do("GameOver.Button1");
+        // one of a pair stops on a vortex as the other leaves one
+        Camera.main.GetComponent<MainGame>().Load("#a44 10002 12121 w03 *1");
+        Assert.DoesNotContain("star_3", host.Do("drag ball 0 0 1"));
     }
 
     [Fact]

@@ -87,6 +87,12 @@ public class Rules
         Assert.Contains("步数 1", screen);
         Assert.Contains("balls 1@(1,1) 1@(1,0)", host.Do("MainGame.Undo"));
         Assert.Contains("步数 0", host.Do("MainGame.Undo"));
+        host.Do("MainGame.QuitLevel");
+        // a pair moved one cell in a chain, then taken back
+        Camera.main.GetComponent<MainGame>().Load("#a44 10000 10101 22122 w03 w31 *2");
+        host.Do("drag ball 0 0 1");
+        host.Do("MainGame.Undo");
+        Assert.Contains("balls 1@(0,0) 1@(0,1) 2@(1,1)", host.Do("drag ball 2 1 0"));
     }
 
     [Fact]

@@ -73,7 +73,7 @@ public class MainGame : MonoBehaviour
                 Ball bb = ball.AddComponent<Ball>();
                 bb.num = num;
                 bb.xy0 = new float[] { Num(each[1]) + 0.5f, Num(each[2]) + 0.5f };
-                bb.xy = new float[2];
+                bb.xy = bb.xy0.Clone() as float[];
                 bb.uv = new float[2];
                 bb.target = new float[2];
                 bb.id = balls.Count;
@@ -170,12 +170,15 @@ public class MainGame : MonoBehaviour
 
         long last = history.Pop();
         moveText.Set(history.Count);
+        for (long l = last; movingBall == 0 && l != -1; l >>= 12)
+        {
+            int id = ((int)l >> 8) & 0xf;
+            state[(int)balls[id].xy[0] + (int)balls[id].xy[1] * xx] = 0;
+        }
         while (last != -1)
         {
             int id = ((int)last >> 8) & 0xf, rec = (int)last & 0xff;
             last >>= 12;
-            if(movingBall == 0)
-                state[(int)balls[id].xy[0] + (int)balls[id].xy[1] * xx] = 0;
             state[rec] = balls[id].num;
             balls[id].xy[0] = rec % xx + 0.5f;
             balls[id].xy[1] = rec / xx + 0.5f;
@@ -346,14 +349,14 @@ public class MainGame : MonoBehaviour
                         MoveBall(_);
                         RefreshBall2D(_);
                         state[(int)_.xy[0] + (int)_.xy[1] * xx] = _.num;
-
-                        if(ball2Ds.All(g => g.sprite != TheBall2Ds[0])) // won, game over
-                        {
-                            GameObject panel = Instantiate(gameOver);
-                            panel.transform.SetParent(gamePanel.transform, false);
-                            panel.GetComponent<GameOver>().Set(level, history.Count, minimum);
-                        }
                     }
+                }
+
+                if(ball2Ds.All(g => g.sprite != TheBall2Ds[0])) // won, game over
+                {
+                    GameObject panel = Instantiate(gameOver);
+                    panel.transform.SetParent(gamePanel.transform, false);
+                    panel.GetComponent<GameOver>().Set(level, history.Count, minimum);
                 }
                 movingBall = 0;
             }
