@@ -70,27 +70,27 @@ public class MainGame : MonoBehaviour
                 //balls
                 int num = Num(each[0]);
                 GameObject ball = Instantiate(TheBalls[num - 1]);
-                Ball bb = ball.AddComponent<Ball>();
-                bb.num = num;
-                bb.xy0 = new float[] { Num(each[1]) + 0.5f, Num(each[2]) + 0.5f };
-                bb.xy = bb.xy0.Clone() as float[];
-                bb.uv = new float[2];
-                bb.target = new float[2];
-                bb.id = balls.Count;
-                balls.Add(bb);
+                Ball newBall = ball.AddComponent<Ball>();
+                newBall.num = num;
+                newBall.xy0 = new float[] { Num(each[1]) + 0.5f, Num(each[2]) + 0.5f };
+                newBall.xy = newBall.xy0.Clone() as float[];
+                newBall.uv = new float[2];
+                newBall.target = new float[2];
+                newBall.id = balls.Count;
+                balls.Add(newBall);
                 ball.transform.SetParent(space.transform);
 
                 if (num != 8)
                 {
                     //vortices
                     GameObject vortex = Instantiate(TheVortices[(num & 7) - 1]);
-                    Vortex bbb = vortex.AddComponent<Vortex>();
-                    bbb.num = num & 7;
-                    bbb.pos = Num(each[3]) + Num(each[4]) * xx;
-                    vortices.Add(bbb);
+                    Vortex newVortex = vortex.AddComponent<Vortex>();
+                    newVortex.num = num & 7;
+                    newVortex.pos = Num(each[3]) + Num(each[4]) * xx;
+                    vortices.Add(newVortex);
                     vortex.transform.SetParent(space.transform);
 
-                    (Vector3 v, Vector3 n) = space.GetPosNorm(new float[] { bbb.pos % xx + 0.5f, bbb.pos / xx + 0.5f });
+                    (Vector3 v, Vector3 n) = space.GetPosNorm(new float[] { newVortex.pos % xx + 0.5f, newVortex.pos / xx + 0.5f });
                     vortex.transform.localPosition = v + 0.005f * n;
                     vortex.transform.rotation = Quaternion.LookRotation(space.GetUp((v, n)), n);
 
@@ -99,8 +99,7 @@ public class MainGame : MonoBehaviour
                     rect.SetParent(scheduleText.transform, false);
                     rect.sizeDelta = new Vector2(100, 100);
                     rect.anchoredPosition = new Vector2((MultiLanguage.language ? 60 : 140) + ball2Ds.Count * 100, 0);
-                    Image im = ball2D.GetComponent<Image>();
-                    ball2Ds.Add(im);
+                    ball2Ds.Add(ball2D.GetComponent<Image>());
                 }
             }
             else if(each[0] == 'w')
@@ -143,7 +142,6 @@ public class MainGame : MonoBehaviour
             each.xy[0] = each.xy0[0];
             each.xy[1] = each.xy0[1];
             each.uv[0] = each.uv[1] = 0;
-            movingBall = 0;
 
             (Vector3 v, Vector3 n) = space.GetPosNorm(each.xy);
             each.transform.localPosition = ToPos((v, n));
@@ -191,13 +189,13 @@ public class MainGame : MonoBehaviour
     public void QuitLevel()
     {
         space.gameObject.SetActive(false);
-        foreach (Ball _ in balls) Destroy(_.gameObject);
+        foreach (Ball each in balls) Destroy(each.gameObject);
         balls.Clear();
-        foreach (Vortex _ in vortices) Destroy(_.gameObject);
+        foreach (Vortex each in vortices) Destroy(each.gameObject);
         vortices.Clear();
-        foreach (GameObject _ in walls) Destroy(_.gameObject);
+        foreach (GameObject each in walls) Destroy(each);
         walls.Clear();
-        foreach (Image _ in ball2Ds) Destroy(_.gameObject);
+        foreach (Image each in ball2Ds) Destroy(each.gameObject);
         ball2Ds.Clear();
 
         gamePanel.SetActive(false);
@@ -258,46 +256,46 @@ public class MainGame : MonoBehaviour
             return;
         }
 
-        IEnumerable<Ball> superBalls = balls.Where(_ => _.num == ball.num);
+        IEnumerable<Ball> superBalls = balls.Where(b => b.num == ball.num);
         int id = (int)ball.xy[0] + (int)ball.xy[1] * xx;
 
-        foreach(Ball _ in superBalls)
+        foreach(Ball each in superBalls)
         {
             if(state.Length == 100)
             {
-                if (id / 10 >= 5 && _.xy[0] >= 5)
+                if (id / xx >= 5 && each.xy[0] >= 5)
                 {
                     int t = dx; dx = dy; dy = -t;
                 }
-                else if (id % 10 >= 5 && _.xy[1] >= 5)
+                else if (id % xx >= 5 && each.xy[1] >= 5)
                 {
                     int t = dx; dx = -dy; dy = t;
                 }
-                id = (int)_.xy[0] + (int)_.xy[1] * xx;
+                id = (int)each.xy[0] + (int)each.xy[1] * xx;
             }
-            _.uv[0] = 9 * dx;
-            _.uv[1] = 9 * dy;
-            _.target[0] = _.xy[0] + dx;
-            _.target[1] = _.xy[1] + dy;
-            space.ResetXYUV(_.target, _.uv.Clone() as float[]);
-            state[(int)_.xy[0] + (int)_.xy[1] * xx] = 0;
+            each.uv[0] = 9 * dx;
+            each.uv[1] = 9 * dy;
+            each.target[0] = each.xy[0] + dx;
+            each.target[1] = each.xy[1] + dy;
+            space.ResetXYUV(each.target, each.uv.Clone() as float[]);
+            state[(int)each.xy[0] + (int)each.xy[1] * xx] = 0;
         }
 
-        if(superBalls.All(_ => _.target[0] >= 0 && _.target[0] < xx && _.target[1] >= 0 && _.target[1] < yy && state[(int)_.target[0] + (int)_.target[1] * xx] == 0))
+        if(superBalls.All(b => b.target[0] >= 0 && b.target[0] < xx && b.target[1] >= 0 && b.target[1] < yy && state[(int)b.target[0] + (int)b.target[1] * xx] == 0))
         {
             movingBall = ball.num;
 
             long courseChange = -1;
-            foreach (Ball _ in superBalls) courseChange = courseChange << 12 | (_.id << 8 | (int)_.xy[0] + (int)_.xy[1] * xx);
+            foreach (Ball each in superBalls) courseChange = courseChange << 12 | (each.id << 8 | (int)each.xy[0] + (int)each.xy[1] * xx);
             history.Push(courseChange);
             moveText.Set(history.Count);
         }
         else
         {
-            foreach (Ball _ in superBalls)
+            foreach (Ball each in superBalls)
             {
-                _.uv[0] = _.uv[1] = 0;
-                state[(int)_.xy[0] + (int)_.xy[1] * xx] = _.num;
+                each.uv[0] = each.uv[1] = 0;
+                state[(int)each.xy[0] + (int)each.xy[1] * xx] = each.num;
             }
         }
     }
@@ -312,21 +310,21 @@ public class MainGame : MonoBehaviour
         if(movingBall > 0)
         {
             bool collision = false;
-            foreach(Ball _ in balls)
+            foreach(Ball each in balls)
             {
-                if(_.num == movingBall) //movingBall is a num
+                if(each.num == movingBall) //movingBall is a num
                 {
-                    _.xy[0] += _.uv[0] * Time.deltaTime;
-                    _.xy[1] += _.uv[1] * Time.deltaTime;
-                    space.ResetXYUV(_.xy, _.uv);
-                    MoveBall(_);
-                    if (Vector2.Angle(new Vector2(_.uv[0], _.uv[1]), new Vector2(_.target[0] - _.xy[0], _.target[1] - _.xy[1])) > 170)
+                    each.xy[0] += each.uv[0] * Time.deltaTime;
+                    each.xy[1] += each.uv[1] * Time.deltaTime;
+                    space.ResetXYUV(each.xy, each.uv);
+                    MoveBall(each);
+                    if (Vector2.Angle(new Vector2(each.uv[0], each.uv[1]), new Vector2(each.target[0] - each.xy[0], each.target[1] - each.xy[1])) > 170)
                     {
-                        int next = space.AskXY(_.xy, _.uv);
+                        int next = space.AskXY(each.xy, each.uv);
                         if (next == -2 || next != -1 && state[next] <= 0)
                         {
-                            _.target[0] = next % xx + 0.5f;
-                            _.target[1] = next / xx + 0.5f;
+                            each.target[0] = next % xx + 0.5f;
+                            each.target[1] = next / xx + 0.5f;
                         }
                         else
                         {
@@ -338,17 +336,17 @@ public class MainGame : MonoBehaviour
 
             if (collision)
             {
-                foreach(Ball _ in balls)
+                foreach(Ball each in balls)
                 {
-                    if(_.num == movingBall)
+                    if(each.num == movingBall)
                     {
-                        _.xy[0] = (int)_.xy[0] + 0.5f;
-                        _.xy[1] = (int)_.xy[1] + 0.5f;
-                        _.uv[0] = 0;
-                        _.uv[1] = 0;
-                        MoveBall(_);
-                        RefreshBall2D(_);
-                        state[(int)_.xy[0] + (int)_.xy[1] * xx] = _.num;
+                        each.xy[0] = (int)each.xy[0] + 0.5f;
+                        each.xy[1] = (int)each.xy[1] + 0.5f;
+                        each.uv[0] = 0;
+                        each.uv[1] = 0;
+                        MoveBall(each);
+                        RefreshBall2D(each);
+                        state[(int)each.xy[0] + (int)each.xy[1] * xx] = each.num;
                     }
                 }
 
