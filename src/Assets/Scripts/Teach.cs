@@ -8,7 +8,7 @@ public class Teach : MonoBehaviour
     void Start()
     {
         teachA.SetActive(true);
-        ballB.GetComponent<Ball>().enabled = false;
+        ballB.enabled = false;
         PlayerPrefs.SetInt("th", 1);
         PlayerPrefs.Save();
     }
@@ -20,8 +20,8 @@ public class Teach : MonoBehaviour
             {
                 teachA.SetActive(false);
                 teachB.SetActive(true);
-                ballB.GetComponent<Ball>().enabled = true;
-                ballA.GetComponent<Ball>().enabled = false;
+                ballB.enabled = true;
+                ballA.enabled = false;
                 step++;
             }
         }
@@ -29,7 +29,7 @@ public class Teach : MonoBehaviour
         {
             if(Mathf.Abs(ballB.xy[0] - 3.5f) < 0.2f && Mathf.Abs(ballB.xy[1] - 0.5f) < 0.2f)
             {
-                ballA.GetComponent<Ball>().enabled = true;
+                ballA.enabled = true;
                 Destroy(gameObject);
             }
         }
