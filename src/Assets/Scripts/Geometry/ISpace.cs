@@ -14,7 +14,7 @@ public class ISpace : MonoBehaviour
         int AskXY(float[] xy, float[] uv);
         void ResetXY(float[] xy, float[] uv);
     }
-    private ISpace.IISpace space;
+    private IISpace space;
     public GameObject TheLine;
     int spaceIndex = -1;
     int spaceParam = -1;
@@ -478,14 +478,14 @@ public class ISpace : MonoBehaviour
         public int GetXX8YY() => (width << 8) | height;
         public void ResetXY(float[] xy, float[] uv)
         {
-            if (xy[0] > 6)
+            if (xy[0] > width)
             {
-                xy[0] -= 6;
+                xy[0] -= width;
                 xy[1] += 2;
             }
             else if (xy[0] < 0)
             {
-                xy[0] += 6;
+                xy[0] += width;
                 xy[1] -= 2;
             }
         }
@@ -525,7 +525,7 @@ public class ISpace : MonoBehaviour
             int z;
             for (int y = 0; y < size + 1; y++)
             {
-                z = 6 * (y > 5 ? 5 : size) + 1;
+                z = sep * (y > 5 ? 5 : size) + 1;
                 vertices = new Vector3[z * 4];
                 normals = new Vector3[z * 4];
                 triangles = new int[(z - 1) * 6];
